@@ -5,6 +5,7 @@ public class PauseMenu : MonoBehaviour
 {
     public void ChangeScene(int index)
     {
+        Time.timeScale = 1;
         SceneManager.LoadScene(index);
     }
 
