@@ -1,6 +1,7 @@
 // A plain stand-in for the Unity engine, not Unity itself: components that only keep their state
-// (rendering, animation, audio, video, UI, events, Cinemachine), as the scripts in src/ use them.
+// (rendering, animation, audio, video, UI, events, Cinemachine) and scenes, as the scripts in src/ use them.
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine.Audio;
 using UnityEngine.Events;
 
@@ -42,7 +43,7 @@ namespace UnityEngine
 
     public class Animator : Behaviour
     {
-        readonly Dictionary<string, float> floats = new Dictionary<string, float>();
+        readonly Dictionary<string, float> floats = new();
         public void SetFloat(string name, float value) => floats[name] = value;
         public float GetFloat(string name) => floats.GetValueOrDefault(name);
     }
@@ -68,7 +69,7 @@ namespace UnityEngine.Audio
 {
     public class AudioMixer : Object
     {
-        readonly Dictionary<string, float> floats = new Dictionary<string, float>();
+        readonly Dictionary<string, float> floats = new();
 
         public bool SetFloat(string name, float value)
         {
@@ -102,7 +103,7 @@ namespace UnityEngine.Animations
 
     public class AimConstraint : Behaviour
     {
-        List<ConstraintSource> sources = new List<ConstraintSource>();
+        List<ConstraintSource> sources = new();
         public Vector3 upVector = Vector3.up;
         public int sourceCount => sources.Count;
         public ConstraintSource GetSource(int index) => sources[index];
@@ -160,7 +161,7 @@ namespace UnityEngine.UI
     public class Slider : Behaviour
     {
         float current;
-        public UnityEvent<float> onValueChanged = new UnityEvent<float>();
+        public UnityEvent<float> onValueChanged = new();
 
         public float value
         {
@@ -178,7 +179,7 @@ namespace UnityEngine.UI
     public class Toggle : Behaviour
     {
         bool on;
-        public UnityEvent<bool> onValueChanged = new UnityEvent<bool>();
+        public UnityEvent<bool> onValueChanged = new();
 
         public bool isOn
         {
@@ -215,5 +216,29 @@ namespace Cinemachine
     public class CinemachineBasicMultiChannelPerlin : Component
     {
         public float m_AmplitudeGain;
+    }
+}
+
+namespace UnityEngine.SceneManagement
+{
+    public struct Scene
+    {
+        public int buildIndex;
+    }
+
+    // Scenes are not written: a loaded scene is empty, and the host builds what it needs.
+    public static class SceneManager
+    {
+        static int active;
+
+        public static Scene GetActiveScene() => new Scene { buildIndex = active };
+
+        public static void LoadScene(int sceneBuildIndex)
+        {
+            Engine.objects.Where(o => o.inScene && o.transform.parent is null).ToList().ForEach(Object.Kill);
+            active = sceneBuildIndex;
+        }
+
+        public static void LoadSceneAsync(int sceneBuildIndex) => LoadScene(sceneBuildIndex);
     }
 }
