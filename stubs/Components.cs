@@ -168,10 +168,8 @@ namespace UnityEngine.UI
             get => current;
             set
             {
-                if (current == value)
-                    return;
-                current = value;
-                onValueChanged.Invoke(value);
+                if (current != value)
+                    onValueChanged.Invoke(current = value);
             }
         }
     }
@@ -186,10 +184,8 @@ namespace UnityEngine.UI
             get => on;
             set
             {
-                if (on == value)
-                    return;
-                on = value;
-                onValueChanged.Invoke(value);
+                if (on != value)
+                    onValueChanged.Invoke(on = value);
             }
         }
     }

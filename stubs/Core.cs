@@ -12,7 +12,7 @@ namespace UnityEngine;
 #pragma warning disable 660, 661
 public class Object
 {
-    public virtual string name { get; set; }
+    public string name;
     internal bool destroyed;
 
     public static implicit operator bool(Object o) => !(o is null) && !o.destroyed;
@@ -25,9 +25,7 @@ public class Object
         var map = new Dictionary<object, object>();
         GameObject copy = Copy(source, null, map);
         foreach (Component c in map.Values.OfType<Component>().ToList())
-        {
             Remap(c, map);
-        }
         copy.name = source.name + "(Clone)";
         copy.transform.position = position;
         copy.transform.rotation = rotation;
@@ -54,9 +52,7 @@ public class Object
             map[k] = n;
         }
         foreach (Transform child in o.transform.children)
-        {
             Copy(child.gameObject, c.transform, map);
-        }
         return c;
     }
 
@@ -69,18 +65,11 @@ public class Object
             foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
             {
                 object v = f.GetValue(c);
-                if (v is Array a)
+                if (v is IList l && (v is Array || f.FieldType.IsGenericType))
                 {
-                    var copy = (Array)a.Clone();
-                    for (int i = 0; i < copy.Length; i++)
-                        copy.SetValue(Map(copy.GetValue(i)), i);
-                    v = copy;
-                }
-                else if (v is IList l && f.FieldType.IsGenericType)
-                {
-                    var copy = (IList)Activator.CreateInstance(f.FieldType);
-                    foreach (object e in l)
-                        copy.Add(Map(e));
+                    var copy = v is Array a ? (IList)a.Clone() : (IList)Activator.CreateInstance(f.FieldType, v);
+                    for (int i = 0; i < copy.Count; i++)
+                        copy[i] = Map(copy[i]);
                     v = copy;
                 }
                 f.SetValue(c, Map(v));
@@ -134,18 +123,9 @@ public sealed class GameObject : Object
 
     public T GetComponent<T>() => components.OfType<T>().FirstOrDefault();
 
-    public T GetComponentInChildren<T>()
-    {
-        if (!active)
-            return default;
-        T found = GetComponent<T>();
-        foreach (Transform child in transform.children)
-        {
-            if (found == null)
-                found = child.gameObject.GetComponentInChildren<T>();
-        }
-        return found;
-    }
+    // Self first, then the children depth first, active ones only.
+    public T GetComponentInChildren<T>() => !active ? default : components.OfType<T>()
+        .Concat(transform.children.Select(c => c.gameObject.GetComponentInChildren<T>()).Where(c => c != null)).FirstOrDefault();
 
     public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
 
@@ -171,7 +151,6 @@ public class Component : Object
 {
     public GameObject gameObject { get; internal set; }
     public Transform transform => gameObject.transform;
-    public override string name { get => gameObject.name; set => gameObject.name = value; }
     public T GetComponent<T>() => gameObject.GetComponent<T>();
     public T GetComponentInChildren<T>() => gameObject.GetComponentInChildren<T>();
 }
@@ -217,11 +196,11 @@ public class Transform : Component
     internal List<Transform> children = new();
     Transform parentTransform;
 
-    public Transform parent { get => parentTransform; set => SetParent(value); }
+    public Transform parent => parentTransform;
     public Transform root => parentTransform ? parentTransform.root : this;
     public int childCount => children.Count;
     public Transform GetChild(int index) => children[index];
-    public Transform Find(string n) => children.FirstOrDefault(c => c.name == n);
+    public Transform Find(string n) => children.FirstOrDefault(c => c.gameObject.name == n);
     public Vector3 up => rotation * Vector3.up;
     public Vector3 right => rotation * Vector3.right;
     public void Translate(Vector3 translation) => position += rotation * translation;
@@ -283,7 +262,6 @@ public static class Engine
     static double fixedTime;
     static int frame;
     static readonly Loop loop = new();
-    static readonly Dictionary<(Type, string), MethodInfo> methods = new();
 
     public static GameObject Prefab(string name) => new GameObject(name) { prefab = true };
 
@@ -348,9 +326,7 @@ public static class Engine
     {
         if (!b)
             return;
-        Type t = b.GetType();
-        if (!methods.TryGetValue((t, message), out MethodInfo m))
-            methods[(t, message)] = m = t.GetMethod(message, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+        MethodInfo m = b.GetType().GetMethod(message, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
         if (m == null)
             return;
         InLoop(() =>

@@ -66,7 +66,6 @@ public enum CameraClearFlags
 {
     Skybox = 1,
     SolidColor = 2,
-    Depth = 3,
     Nothing = 4
 }
 
@@ -181,13 +180,14 @@ public static class Physics2D
         contacts = touching;
     }
 
+    // Both objects get the message, each about the other one.
     static void Touch(BoxCollider2D a, BoxCollider2D b, string message)
     {
-        bool trigger = message == "OnTriggerEnter2D";
-        foreach (Behaviour s in a.gameObject.components.OfType<Behaviour>().ToList())
-            Engine.Send(s, message, trigger ? b : new Collision2D { gameObject = b.gameObject });
-        foreach (Behaviour s in b.gameObject.components.OfType<Behaviour>().ToList())
-            Engine.Send(s, message, trigger ? a : new Collision2D { gameObject = a.gameObject });
+        foreach ((BoxCollider2D self, BoxCollider2D other) in new[] { (a, b), (b, a) })
+        {
+            foreach (Behaviour s in self.gameObject.components.OfType<Behaviour>().ToList())
+                Engine.Send(s, message, message == "OnTriggerEnter2D" ? other : new Collision2D { gameObject = other.gameObject });
+        }
     }
 
     public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance, int layerMask) => CircleCast(origin, 0, direction, distance, layerMask);

@@ -4,7 +4,7 @@ using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-// Each test starts in an empty scene with nothing saved and no input, and steps frames of 0.02 s.
+// Each test starts in an empty scene with nothing saved and no input but the mouse right of the centre, and steps frames of 0.02 s.
 public abstract class Frames
 {
     protected Frames()
@@ -15,6 +15,13 @@ public abstract class Frames
         foreach (string button in new[] { "Fire1", "Reload", "Jump", "Pause" })
             Input.SetButton(button, false);
         Input.SetAxis("Horizontal", 0);
+        Input.mousePosition = new Vector3(1460, 540, 0);
+    }
+
+    protected static void Press(string button)
+    {
+        Input.SetButton(button, false);
+        Input.SetButton(button, true);
     }
 
     protected static void Run(float seconds, int realMilliseconds = 0)

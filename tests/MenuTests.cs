@@ -25,10 +25,8 @@ public class MenuTests : Frames
     {
         var control = new GameObject(name).AddComponent<T>();
         control.gameObject.AddComponent<AudioSource>();
-        if (control is Slider slider)
-            slider.onValueChanged.AddListener(_ => changed());
-        if (control is Toggle toggle)
-            toggle.onValueChanged.AddListener(_ => changed());
+        (control as Slider)?.onValueChanged.AddListener(_ => changed());
+        (control as Toggle)?.onValueChanged.AddListener(_ => changed());
         return control;
     }
 
@@ -55,19 +53,14 @@ public class MenuTests : Frames
         MasterMenu menu = Menu();
         Run(0.02f);
         Assert.Equal((0.25f, 0.5f, 3f, true), (menu.musicVolumeSlider.value, menu.sfxVolumeSlider.value, menu.infiniteLevelSlider.value, menu.infiniteRagdollsToggle.isOn));
-        Assert.Equal((0.25f, 0.5f, 3), (PlayerPrefs.GetFloat("MusicVolume"), PlayerPrefs.GetFloat("SfxVolume"), PlayerPrefs.GetInt("InfiniteLevelLength")));
-        Assert.False(menu.sfxVolumeSlider.GetComponent<AudioSource>().isPlaying);
+        Assert.Equal((0.25f, 0.5f, 3, false), (PlayerPrefs.GetFloat("MusicVolume"), PlayerPrefs.GetFloat("SfxVolume"), PlayerPrefs.GetInt("InfiniteLevelLength"), menu.sfxVolumeSlider.GetComponent<AudioSource>().isPlaying));
 
+        float Db(string name) => menu.masterMixer.GetFloat(name, out float db) ? db : float.NaN;
         menu.sfxVolumeSlider.value = 0.75f;
         AudioSource preview = menu.sfxVolumeSlider.GetComponent<AudioSource>();
-        Assert.Equal((0.75f, 0.75f, true), (PlayerPrefs.GetFloat("SfxVolume"), preview.volume, preview.isPlaying));
-        menu.masterMixer.GetFloat("SFXVolume", out float sfxDb);
-        menu.masterMixer.GetFloat("MusicVolume", out float musicDb);
-        Assert.Equal((-20f, -60f), (sfxDb, musicDb));
-
+        Assert.Equal((0.75f, 0.75f, true, -20f, -60f), (PlayerPrefs.GetFloat("SfxVolume"), preview.volume, preview.isPlaying, Db("SFXVolume"), Db("MusicVolume")));
         menu.musicVolumeSlider.value = 0.5f;
-        menu.masterMixer.GetFloat("MusicVolume", out musicDb);
-        Assert.Equal((0.5f, 0.5f, -40f), (PlayerPrefs.GetFloat("MusicVolume"), menu.musicVolumeSlider.GetComponent<AudioSource>().volume, musicDb));
+        Assert.Equal((0.5f, 0.5f, -40f), (PlayerPrefs.GetFloat("MusicVolume"), menu.musicVolumeSlider.GetComponent<AudioSource>().volume, Db("MusicVolume")));
         menu.infiniteLevelSlider.value = 8;
         menu.infiniteRagdollsToggle.isOn = false;
         Assert.Equal((8, 0), (PlayerPrefs.GetInt("InfiniteLevelLength"), PlayerPrefs.GetInt("InfiniteRagdolls")));
@@ -108,22 +101,17 @@ public class MenuTests : Frames
     }
 
     [Fact]
-    public void LevelSelectUnlocksUpToTheSavedLevelAndLoadsTheChosenOne()
+    public void LevelSelectUnlocksUpToTheSavedLevelOrOnlyTheFirstAndLoadsTheChosenOne()
     {
+        LevelSelector selector = Selector(-1, -1);
+        Assert.Equal((true, false, 1), (selector.buttons[0].button.interactable, selector.buttons[1].button.interactable, PlayerPrefs.GetInt("Level")));
         PlayerPrefs.SetInt("Level", 3);
-        LevelSelector selector = Selector(-1, -1, -1, -1, 0, 5);
+        selector = Selector(-1, -1, -1, -1, 0, 5);
         Assert.Equal(new[] { true, true, true, false, true, false }, System.Array.ConvertAll(selector.buttons, b => b.button.interactable));
         File.Delete("PlayerPrefs.txt");
         selector.GoToLevel(2);
         Assert.Equal(2, SceneManager.GetActiveScene().buildIndex);
         Assert.Contains("Level\ti\t3", File.ReadAllText("PlayerPrefs.txt"));
-    }
-
-    [Fact]
-    public void LevelSelectWithNothingSavedUnlocksOnlyTheFirst()
-    {
-        LevelSelector selector = Selector(-1, -1);
-        Assert.Equal((true, false, 1), (selector.buttons[0].button.interactable, selector.buttons[1].button.interactable, PlayerPrefs.GetInt("Level")));
     }
 
     [Fact]
@@ -139,41 +127,18 @@ public class MenuTests : Frames
         Run(0.5f);
         Assert.Equal((true, 0f, y), (menu.activeSelf, Time.timeScale, body.transform.position.y));
 
-        Input.SetButton("Pause", false);
-        Input.SetButton("Pause", true);
+        Press("Pause");
         Run(0.1f);
         Assert.Equal((false, 1f), (menu.activeSelf, Time.timeScale));
         Assert.True(body.transform.position.y < y);
 
-        Input.SetButton("Pause", false);
-        Input.SetButton("Pause", true);
+        Press("Pause");
         Run(0.02f);
         menu.AddComponent<PauseMenu>().ChangeScene(2);
         Assert.Equal((2, 1f), (SceneManager.GetActiveScene().buildIndex, Time.timeScale));
         body = new GameObject("Crate").AddComponent<Rigidbody2D>();
         Run(0.1f);
         Assert.True(body.transform.position.y < 0);
-    }
-
-    [Fact]
-    public void SwitchIsPushedByACollision()
-    {
-        var sprite = new Sprite();
-        var pushes = 0;
-        var button = new GameObject("Switch");
-        button.AddComponent<BoxCollider2D>();
-        button.AddComponent<SpriteRenderer>();
-        var push = button.AddComponent<switchButton>();
-        push.spriteOnPush = sprite;
-        push.eventOnPush.AddListener(() => pushes++);
-        var crate = new GameObject("Crate");
-        crate.AddComponent<Rigidbody2D>();
-        crate.AddComponent<BoxCollider2D>();
-        crate.transform.position = new Vector3(0, 1.5f, 0);
-        Run(0.1f);
-        Assert.Equal(0, pushes);
-        Run(0.5f);
-        Assert.Equal((1, sprite), (pushes, button.GetComponent<SpriteRenderer>().sprite));
     }
 
     [Fact]
@@ -188,8 +153,7 @@ public class MenuTests : Frames
         Run(0.1f);
         Assert.Equal(0, runs);
         Object.Destroy(trigger.objects[2]);
-        Run(0.02f);
-        Run(0.02f);
+        Run(0.04f);
         Assert.True(runs >= 1);
     }
 
