@@ -152,6 +152,13 @@ namespace UnityEngine.Events
         UnityAction<T0> calls;
         public void AddListener(UnityAction<T0> call) => calls += call;
         public void Invoke(T0 arg0) => calls?.Invoke(arg0);
+
+        // A control's setter: a new value is kept and announced.
+        internal void Change(ref T0 field, T0 value)
+        {
+            if (!Equals(field, value))
+                Invoke(field = value);
+        }
     }
 }
 
@@ -163,15 +170,7 @@ namespace UnityEngine.UI
         float current;
         public UnityEvent<float> onValueChanged = new();
 
-        public float value
-        {
-            get => current;
-            set
-            {
-                if (current != value)
-                    onValueChanged.Invoke(current = value);
-            }
-        }
+        public float value { get => current; set => onValueChanged.Change(ref current, value); }
     }
 
     public class Toggle : Behaviour
@@ -179,15 +178,7 @@ namespace UnityEngine.UI
         bool on;
         public UnityEvent<bool> onValueChanged = new();
 
-        public bool isOn
-        {
-            get => on;
-            set
-            {
-                if (on != value)
-                    onValueChanged.Invoke(on = value);
-            }
-        }
+        public bool isOn { get => on; set => onValueChanged.Change(ref on, value); }
     }
 
     public class Dropdown : Behaviour
