@@ -19,10 +19,11 @@ public class KillTrigger : MonoBehaviour
                 killCount++;
         }
 
-        // Once the requirement is met the event is invoked again on every frame.
+        // Once the requirement is met the event is invoked, and only once.
         if (killCount >= killedObjectsRequirement)
         {
             _event.Invoke();
+            enabled = false;
         }
     }
 }

@@ -40,6 +40,8 @@ public class MasterMenu : MonoBehaviour
         infiniteLevelSlider.value = PlayerPrefs.GetInt("InfiniteLevelLength");
         // A missing key reads as 0, so ragdolls default to off.
         infiniteRagdollsToggle.isOn = PlayerPrefs.GetInt("InfiniteRagdolls") == 1;
+        masterMixer.SetFloat("SFXVolume", PlayerPrefs.GetFloat("SfxVolume") * 80 - 80);
+        masterMixer.SetFloat("MusicVolume", PlayerPrefs.GetFloat("MusicVolume") * 80 - 80);
 
         canEdit = true;
     }

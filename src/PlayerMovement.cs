@@ -55,8 +55,7 @@ public class PlayerMovement : MonoBehaviour
         // Post-processing weight rises as health falls. At 25 of 100 health the weight is 0.75.
         damageVolume.weight = 1 - (float)health / maxHealth;
 
-        // While health is at or below 0, this starts a new Death coroutine on every frame.
-        if(health <= 0)
+        if(health <= 0 && !dying)
         {
             StartCoroutine(Death());
         }
@@ -114,7 +113,7 @@ public class PlayerMovement : MonoBehaviour
         GetComponent<Animator>().SetFloat("Vertical", onGround ? 0 : GetComponent<Rigidbody2D>().velocity.y / 3);
 
         if (dying)
-            GetComponent<SpriteRenderer>().color = Color.Lerp(GetComponent<SpriteRenderer>().color, new Color(120, 0, 0), Time.deltaTime);
+            GetComponent<SpriteRenderer>().color = Color.Lerp(GetComponent<SpriteRenderer>().color, new Color(120 / 255f, 0, 0), Time.deltaTime);
     }
 
     private void OnTriggerEnter2D(Collider2D collision)

@@ -17,7 +17,7 @@ public class Subscene : MonoBehaviour
         {
             // Only the first piece reads the saved length; each later piece is handed spawnCount
             // minus one.
-            spawnCount = PlayerPrefs.GetInt("InfiniteLevelLength");
+            spawnCount = PlayerPrefs.GetInt("InfiniteLevelLength", spawnCount);
         }
         
         // Yielding a frame lets the spawner overwrite first, spawnCount and cameraProblemScenes

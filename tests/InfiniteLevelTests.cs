@@ -46,7 +46,7 @@ public class InfiniteLevelTests : Frames
     }
 
     [Fact]
-    public void CameraProblemsOnlyInListedPiecesADuplicateListGoesAndNoLengthEndsAtOnce()
+    public void CameraProblemsOnlyInListedPiecesADuplicateListGoesAndNoLengthKeepsFourPieces()
     {
         PlayerPrefs.SetInt("InfiniteLevelLength", 3);
         Subscene first = Chain(3, 1);
@@ -58,8 +58,8 @@ public class InfiniteLevelTests : Frames
         SceneManager.LoadScene(0);
         PlayerPrefs.DeleteAll();
         Chain();
-        Run(0.1f);
-        Assert.Empty(Spawned.pieces);
-        Assert.Equal(10, GameObject.Find("End(Clone)").transform.position.x);
+        Run(0.2f);
+        Assert.Equal(new[] { 3, 2, 1, 0 }, Spawned.pieces.Select(p => p.spawnCount));
+        Assert.Equal(50, GameObject.Find("End(Clone)").transform.position.x);
     }
 }

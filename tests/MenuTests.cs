@@ -52,10 +52,11 @@ public class MenuTests : Frames
         PlayerPrefs.SetInt("InfiniteRagdolls", 1);
         MasterMenu menu = Menu();
         Run(0.02f);
+        float Db(string name) => menu.masterMixer.GetFloat(name, out float db) ? db : float.NaN;
         Assert.Equal((0.25f, 0.5f, 3f, true), (menu.musicVolumeSlider.value, menu.sfxVolumeSlider.value, menu.infiniteLevelSlider.value, menu.infiniteRagdollsToggle.isOn));
         Assert.Equal((0.25f, 0.5f, 3, false), (PlayerPrefs.GetFloat("MusicVolume"), PlayerPrefs.GetFloat("SfxVolume"), PlayerPrefs.GetInt("InfiniteLevelLength"), menu.sfxVolumeSlider.GetComponent<AudioSource>().isPlaying));
+        Assert.Equal((-40f, -60f), (Db("SFXVolume"), Db("MusicVolume")));
 
-        float Db(string name) => menu.masterMixer.GetFloat(name, out float db) ? db : float.NaN;
         menu.sfxVolumeSlider.value = 0.75f;
         AudioSource preview = menu.sfxVolumeSlider.GetComponent<AudioSource>();
         Assert.Equal((0.75f, 0.75f, true, -20f, -60f), (PlayerPrefs.GetFloat("SfxVolume"), preview.volume, preview.isPlaying, Db("SFXVolume"), Db("MusicVolume")));
