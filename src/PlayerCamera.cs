@@ -17,7 +17,7 @@ public class PlayerCamera : MonoBehaviour
 
         // The aim target is offset from the screen centre by pixels divided by
         // followTargetConstraint. A pointer 500 px right of centre gives x = 10.
-        followTarget.transform.localPosition = new Vector3((mousePos.x - Screen.width / 2) / followTargetConstraint, (mousePos.y - Screen.height / 2) / followTargetConstraint, transform.position.z);
+        followTarget.localPosition = new Vector3((mousePos.x - Screen.width / 2) / followTargetConstraint, (mousePos.y - Screen.height / 2) / followTargetConstraint, transform.position.z);
     }
 
     private void OnTriggerEnter2D(Collider2D other)

@@ -73,15 +73,15 @@ public class PlayerMovement : MonoBehaviour
 
         float horizontalInput = Input.GetAxis("Horizontal");
 
-        rb.velocity = new Vector2((horizontalInput) * speed, rb.velocity.y);
+        rb.velocity = new Vector2(horizontalInput * speed, rb.velocity.y);
 
         // Mirroring the child's Y scale to -1 flips the sprite toward the side of the aim target.
         // At exactly 0 the scale is unchanged.
-        if (pc.followTarget.transform.localPosition.x > 0)
+        if (pc.followTarget.localPosition.x > 0)
         {
             transform.GetChild(0).localScale = Vector3.one;
         }
-        if (pc.followTarget.transform.localPosition.x < 0)
+        if (pc.followTarget.localPosition.x < 0)
         {
             transform.GetChild(0).localScale = Vector3.one + Vector3.down * 2;
         }

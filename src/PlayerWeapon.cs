@@ -100,7 +100,7 @@ public class PlayerWeapon : MonoBehaviour
             if (hit.transform != null)
             {
                 //spawn a hit indicator where the bullet hit
-                GameObject objIndicator = Instantiate(hitObject, (Vector3)hit.point, Quaternion.identity);
+                GameObject objIndicator = Instantiate(hitObject, hit.point, Quaternion.identity);
                 //destroy hit indicator after small delay
                 Destroy(objIndicator, 0.05f);
                 if (hit.transform.GetComponent<turret>())
@@ -109,7 +109,7 @@ public class PlayerWeapon : MonoBehaviour
                 }
                 if (hit.transform.GetComponent<Rigidbody2D>())
                 {
-                    hit.transform.GetComponent<Rigidbody2D>().AddForceAtPosition(hitForce * weapon.transform.right, hit.point);
+                    hit.transform.GetComponent<Rigidbody2D>().AddForceAtPosition(hitForce * weapon.right, hit.point);
                 }
                 if (hit.transform.GetComponent<switchButton>())
                 {
