@@ -34,11 +34,11 @@ public class enemy : MonoBehaviour
         // including a mirrored facing.
         if (currentHealth <= 0)
         {
-            GameObject deadPlayer = Instantiate(ragdoll.gameObject, transform.position, transform.rotation);
+            GameObject deadEnemy = Instantiate(ragdoll.gameObject, transform.position, transform.rotation);
 
-            deadPlayer.transform.localScale = transform.localScale;
+            deadEnemy.transform.localScale = transform.localScale;
 
-            deadPlayer.GetComponent<Rigidbody2D>().AddForce(transform.up * 3000);
+            deadEnemy.GetComponent<Rigidbody2D>().AddForce(transform.up * 3000);
 
             Destroy(gameObject);
         }
