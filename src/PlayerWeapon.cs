@@ -50,7 +50,7 @@ public class PlayerWeapon : MonoBehaviour
 
         cam = transform.root.GetComponentInChildren<CinemachineVirtualCamera>();
         camNoiseAmp = 4;
-        // Camera shake starts at 0 and is raised only while Cam runs after each shot.
+        // Camera shake starts at 0 and is raised only while ShakeCamera runs after each shot.
         cam.GetCinemachineComponent<CinemachineBasicMultiChannelPerlin>().m_AmplitudeGain = 0;
     }
 
@@ -71,7 +71,7 @@ public class PlayerWeapon : MonoBehaviour
 
         if (Input.GetButton("Fire1") && cooldown <= 0 && clipAmmo > 0)
         {
-            Cam();
+            ShakeCamera();
 
             clipAmmo--;
 
@@ -144,7 +144,7 @@ public class PlayerWeapon : MonoBehaviour
         reloading = false;
     }
 
-    async void Cam()
+    async void ShakeCamera()
     {
         cam.GetCinemachineComponent<CinemachineBasicMultiChannelPerlin>().m_AmplitudeGain = camNoiseAmp;
 
