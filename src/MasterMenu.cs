@@ -40,8 +40,7 @@ public class MasterMenu : MonoBehaviour
         infiniteLevelSlider.value = PlayerPrefs.GetInt("InfiniteLevelLength");
         // A missing key reads as 0, so ragdolls default to off.
         infiniteRagdollsToggle.isOn = PlayerPrefs.GetInt("InfiniteRagdolls") == 1;
-        masterMixer.SetFloat("SFXVolume", PlayerPrefs.GetFloat("SfxVolume") * 80 - 80);
-        masterMixer.SetFloat("MusicVolume", PlayerPrefs.GetFloat("MusicVolume") * 80 - 80);
+        SetMixerVolumes();
 
         canEdit = true;
     }
@@ -66,6 +65,11 @@ public class MasterMenu : MonoBehaviour
             musicVolumeSlider.GetComponent<AudioSource>().Play();
         }
 
+        SetMixerVolumes();
+    }
+
+    void SetMixerVolumes()
+    {
         // Maps a slider value in 0..1 to -80..0 dB. For example, 0.5 gives -40 dB.
         masterMixer.SetFloat("SFXVolume", PlayerPrefs.GetFloat("SfxVolume") * 80 - 80);
         masterMixer.SetFloat("MusicVolume", PlayerPrefs.GetFloat("MusicVolume") * 80 - 80);
